@@ -100,9 +100,9 @@ namespace Plugin
             item.DefaultTags.Add("TerminalId", terminal.Id.ToString());
             item.DefaultTags.Add("TerminalName", terminal.Name);
 
-            IRestaurant rest = PluginContext.Operations.GetHostRestaurant();
-            item.DefaultTags.Add("RestaurantName", rest.Name);
-            item.DefaultTags.Add("DepartmentCode", rest.DepartmentCode);
+            IRestaurant restaurant = PluginContext.Operations.GetHostRestaurant();
+            item.DefaultTags.Add("RestaurantName", restaurant.Name);
+            item.DefaultTags.Add("DepartmentCode", restaurant.DepartmentCode);
         }
 
         public void Dispose()
