@@ -68,41 +68,41 @@ namespace Plugin
                                      .Enrich.WithProperty("SourceName", ProgramType)
                                      .Enrich.WithProperty("ReleaseVersion", ProgramReleaseVersion)
                                      .Enrich.WithProperty("ReleaseType", ReleaseType)
-                                     .WriteTo.Sentry(item =>
+                                     .WriteTo.Sentry(options =>
                                                      {
-                                                         item.Dsn = SourceDsn;
-                                                         item.SendDefaultPii = true;
-                                                         item.StackTraceMode = Sentry.StackTraceMode.Enhanced;
-                                                         item.MaxBreadcrumbs = 300;
-                                                         item.Environment = ReleaseType;
-                                                         item.Release = ProgramReleaseVersion;
-                                                         item.MinimumBreadcrumbLevel = Serilog.Events.LogEventLevel.Information;
+                                                         options.Dsn = SourceDsn;
+                                                         options.SendDefaultPii = true;
+                                                         options.StackTraceMode = Sentry.StackTraceMode.Enhanced;
+                                                         options.MaxBreadcrumbs = 300;
+                                                         options.Environment = ReleaseType;
+                                                         options.Release = ProgramReleaseVersion;
+                                                         options.MinimumBreadcrumbLevel = Serilog.Events.LogEventLevel.Information;
                                                          // Information and above become breadcrumbs (up to
                                                          // 300 kept), and only Warning and above are sent as
                                                          // events. That is why the start message is logged as
                                                          // a warning.
-                                                         item.MinimumEventLevel = Serilog.Events.LogEventLevel.Warning;
+                                                         options.MinimumEventLevel = Serilog.Events.LogEventLevel.Warning;
 
-                                                         item.DefaultTags.Add("ProjectName", ProgramName);
-                                                         item.DefaultTags.Add("SourceName", ProgramType);
-                                                         item.DefaultTags.Add("ReleaseVersion", ProgramReleaseVersion);
-                                                         item.DefaultTags.Add("ReleaseType", ReleaseType);
+                                                         options.DefaultTags.Add("ProjectName", ProgramName);
+                                                         options.DefaultTags.Add("SourceName", ProgramType);
+                                                         options.DefaultTags.Add("ReleaseVersion", ProgramReleaseVersion);
+                                                         options.DefaultTags.Add("ReleaseType", ReleaseType);
 
-                                                         AddIikoTags(item);
+                                                         AddIikoTags(options);
                                                      })
                                      .WriteTo.IikoSink()
                                      .CreateLogger();
         }
 
-        private static void AddIikoTags(SentrySerilogOptions item)
+        private static void AddIikoTags(SentrySerilogOptions options)
         {
             ITerminal terminal = PluginContext.Operations.GetHostTerminal();
-            item.DefaultTags.Add("TerminalId", terminal.Id.ToString());
-            item.DefaultTags.Add("TerminalName", terminal.Name);
+            options.DefaultTags.Add("TerminalId", terminal.Id.ToString());
+            options.DefaultTags.Add("TerminalName", terminal.Name);
 
             IRestaurant restaurant = PluginContext.Operations.GetHostRestaurant();
-            item.DefaultTags.Add("RestaurantName", restaurant.Name);
-            item.DefaultTags.Add("DepartmentCode", restaurant.DepartmentCode);
+            options.DefaultTags.Add("RestaurantName", restaurant.Name);
+            options.DefaultTags.Add("DepartmentCode", restaurant.DepartmentCode);
         }
 
         public void Dispose()
